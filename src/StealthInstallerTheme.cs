@@ -108,9 +108,10 @@ internal static class Theme
 
     public static System.Windows.Forms.PictureBox LogoBox(int left, int top, int size)
     {
-        return new InstallerLogoBox
+        System.Drawing.Image logo = Logo();
+        System.Windows.Forms.PictureBox box = new InstallerLogoBox
         {
-            Image = Logo(),
+            Image = logo,
             SizeMode = System.Windows.Forms.PictureBoxSizeMode.Zoom,
             Left = left,
             Top = top,
@@ -118,6 +119,10 @@ internal static class Theme
             Height = size,
             AccessibleName = "Calleto Browser logo"
         };
+        // PictureBox does not dispose its Image, and this bitmap belongs to the box alone, so it
+        // goes with the box. Mono clears Image before Disposed is raised, hence the local.
+        box.Disposed += delegate { logo.Dispose(); };
+        return box;
     }
 
     public static System.Windows.Forms.Label BrandLabel(string text, int top, int height, float size, System.Drawing.Color color)
@@ -341,9 +346,17 @@ internal sealed class PreferencesForm : WizardForm
                 return;
             }
             // Trimmed and made absolute; a relative entry resolves against the process's current
-            // directory. Options change only on a successful save, so Cancel leaves the shared
-            // InstallOptions untouched.
-            options.Root = System.IO.Path.GetFullPath(path.Text.Trim());
+            // directory. A path that GetFullPath rejects, such as one with invalid characters or a
+            // misplaced colon, gets the same warning. Options change only on a successful save, so
+            // Cancel leaves the shared InstallOptions untouched.
+            string root;
+            try { root = System.IO.Path.GetFullPath(path.Text.Trim()); }
+            catch (System.Exception error) when (error is System.ArgumentException || error is System.NotSupportedException || error is System.IO.PathTooLongException)
+            {
+                Theme.SafeMessage("Choose a valid installation folder.", "Installation location", System.Windows.Forms.MessageBoxIcon.Warning);
+                return;
+            }
+            options.Root = root;
             options.DesktopShortcut = desktop.Checked;
             options.StartMenuShortcut = start.Checked;
             options.LaunchAfterInstall = launch.Checked;

@@ -132,6 +132,16 @@ public sealed class SetupTests : System.IDisposable
         }
     }
 
+    [Xunit.Fact]
+    public void ClosingAPageReleasesItsLogo()
+    {
+        System.Drawing.Image logo;
+        using (WelcomeForm welcome = new WelcomeForm(new InstallOptions()))
+            logo = Find<System.Windows.Forms.PictureBox>(welcome, "").Image;
+        // A disposed bitmap no longer answers its size.
+        Xunit.Assert.Throws<System.ArgumentException>(delegate { return logo.Width; });
+    }
+
     private static string Reason(System.Exception error)
     {
         using (FailureForm failure = new FailureForm("Installation", error))
