@@ -230,9 +230,9 @@ internal sealed class WelcomeForm : WizardForm
 {
     private readonly InstallOptions options;
 
-    public WelcomeForm(InstallOptions value)
+    public WelcomeForm(InstallOptions options)
     {
-        options = value;
+        this.options = options;
         // The themed form is used only as a template: its appearance is copied onto this form, and
         // the template itself is never shown.
         System.Windows.Forms.Form shell = Theme.WindowForm("Calleto Browser Setup", 760, 480);
@@ -303,9 +303,9 @@ internal sealed class PreferencesForm : WizardForm
     private readonly System.Windows.Forms.CheckBox start;
     private readonly System.Windows.Forms.CheckBox launch;
 
-    public PreferencesForm(InstallOptions value)
+    public PreferencesForm(InstallOptions options)
     {
-        options = value;
+        this.options = options;
         System.Windows.Forms.Form shell = Theme.WindowForm("Customize installation", 620, 430);
         CopyShell(shell);
 
