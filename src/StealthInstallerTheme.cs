@@ -143,7 +143,7 @@ internal static class Theme
         parent.Controls.Add(new System.Windows.Forms.Panel { Left = 0, Top = top, Width = parent.Width, Height = 1, BackColor = Line, Anchor = System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left | System.Windows.Forms.AnchorStyles.Right });
     }
 
-    public static void SafeMessage(string text, string title, System.Windows.Forms.MessageBoxIcon icon)
+    public static void ShowMessage(string text, string title, System.Windows.Forms.MessageBoxIcon icon)
     {
         System.Windows.Forms.MessageBox.Show(text, title, System.Windows.Forms.MessageBoxButtons.OK, icon);
     }
@@ -342,7 +342,7 @@ internal sealed class PreferencesForm : WizardForm
             // saving.
             if (string.IsNullOrWhiteSpace(path.Text))
             {
-                Theme.SafeMessage("Choose a valid installation folder.", "Installation location", System.Windows.Forms.MessageBoxIcon.Warning);
+                Theme.ShowMessage("Choose a valid installation folder.", "Installation location", System.Windows.Forms.MessageBoxIcon.Warning);
                 return;
             }
             // Trimmed and made absolute; a relative entry resolves against the process's current
@@ -353,7 +353,7 @@ internal sealed class PreferencesForm : WizardForm
             try { root = System.IO.Path.GetFullPath(path.Text.Trim()); }
             catch (System.Exception error) when (error is System.ArgumentException || error is System.NotSupportedException || error is System.IO.PathTooLongException)
             {
-                Theme.SafeMessage("Choose a valid installation folder.", "Installation location", System.Windows.Forms.MessageBoxIcon.Warning);
+                Theme.ShowMessage("Choose a valid installation folder.", "Installation location", System.Windows.Forms.MessageBoxIcon.Warning);
                 return;
             }
             options.Root = root;
