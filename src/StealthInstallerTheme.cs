@@ -235,8 +235,7 @@ internal sealed class WelcomeForm : WizardForm
         this.options = options;
         // The themed form is used only as a template: its appearance is copied onto this form, and
         // the template itself is never shown.
-        System.Windows.Forms.Form shell = Theme.WindowForm("Calleto Browser Setup", 760, 480);
-        CopyShell(shell);
+        CopyShell(Theme.WindowForm("Calleto Browser Setup", 760, 480));
 
         System.Windows.Forms.Panel sidebar = new System.Windows.Forms.Panel { Dock = System.Windows.Forms.DockStyle.Left, Width = 228, BackColor = System.Drawing.Color.FromArgb(29, 31, 37) };
         Controls.Add(sidebar);
@@ -306,8 +305,7 @@ internal sealed class PreferencesForm : WizardForm
     public PreferencesForm(InstallOptions options)
     {
         this.options = options;
-        System.Windows.Forms.Form shell = Theme.WindowForm("Customize installation", 620, 430);
-        CopyShell(shell);
+        CopyShell(Theme.WindowForm("Customize installation", 620, 430));
 
         Controls.Add(Theme.Label("Installation preferences", 36, 30, 500, 40, 21f, System.Drawing.FontStyle.Bold, Theme.Ink));
         Controls.Add(Theme.Label("Choose where Calleto Browser is installed and which shortcuts are created.", 38, 76, 530, 38, 9.5f, System.Drawing.FontStyle.Regular, Theme.Muted));
@@ -399,8 +397,7 @@ internal sealed class ProgressForm : WizardForm
 
     public ProgressForm(string heading, string description)
     {
-        System.Windows.Forms.Form shell = Theme.WindowForm(heading, 680, 360);
-        CopyShell(shell);
+        CopyShell(Theme.WindowForm(heading, 680, 360));
         // Cleared before the base OnShown runs, so no close button is added while work is in
         // progress.
         ControlBox = false;
@@ -444,13 +441,10 @@ internal sealed class CompleteForm : WizardForm
 
     public CompleteForm(bool install, bool launchDefault)
     {
-        string heading = install ? "Installation complete" : "Uninstallation complete";
-        System.Windows.Forms.Form shell = Theme.WindowForm("Calleto Browser", 650, 390);
-        CopyShell(shell);
+        CopyShell(Theme.WindowForm("Calleto Browser", 650, 390));
         Controls.Add(new System.Windows.Forms.Panel { Dock = System.Windows.Forms.DockStyle.Top, Height = 8, BackColor = Theme.Success });
-        System.Windows.Forms.Label check = new System.Windows.Forms.Label { Text = "✓", TextAlign = System.Drawing.ContentAlignment.MiddleCenter, Left = 48, Top = 66, Width = 78, Height = 78, Font = new System.Drawing.Font("Segoe UI Semibold", 34f), ForeColor = System.Drawing.Color.White, BackColor = Theme.Success, AccessibleName = "Success" };
-        Controls.Add(check);
-        Controls.Add(Theme.Label(heading, 158, 65, 420, 42, 23f, System.Drawing.FontStyle.Bold, Theme.Ink));
+        Controls.Add(new System.Windows.Forms.Label { Text = "✓", TextAlign = System.Drawing.ContentAlignment.MiddleCenter, Left = 48, Top = 66, Width = 78, Height = 78, Font = new System.Drawing.Font("Segoe UI Semibold", 34f), ForeColor = System.Drawing.Color.White, BackColor = Theme.Success, AccessibleName = "Success" });
+        Controls.Add(Theme.Label(install ? "Installation complete" : "Uninstallation complete", 158, 65, 420, 42, 23f, System.Drawing.FontStyle.Bold, Theme.Ink));
         Controls.Add(Theme.Label(install ? "Calleto Browser is ready to use." : "Calleto Browser was removed successfully.", 160, 112, 420, 44, 10f, System.Drawing.FontStyle.Regular, Theme.Muted));
         System.Windows.Forms.CheckBox launch = null;
         if (install)
@@ -483,8 +477,7 @@ internal sealed class FailureForm : WizardForm
 
     public FailureForm(string operation, System.Exception error)
     {
-        System.Windows.Forms.Form shell = Theme.WindowForm("Calleto Browser", 650, 430);
-        CopyShell(shell);
+        CopyShell(Theme.WindowForm("Calleto Browser", 650, 430));
         Controls.Add(new System.Windows.Forms.Panel { Dock = System.Windows.Forms.DockStyle.Top, Height = 8, BackColor = Theme.Danger });
         Controls.Add(Theme.Label("!", 50, 62, 70, 70, 32f, System.Drawing.FontStyle.Bold, Theme.Danger));
         Controls.Add(Theme.Label(operation + " could not be completed", 140, 58, 460, 52, 20f, System.Drawing.FontStyle.Bold, Theme.Ink));
@@ -535,8 +528,7 @@ internal sealed class UninstallForm : WizardForm
 
     public UninstallForm()
     {
-        System.Windows.Forms.Form shell = Theme.WindowForm("Uninstall Calleto Browser", 660, 450);
-        CopyShell(shell);
+        CopyShell(Theme.WindowForm("Uninstall Calleto Browser", 660, 450));
         Controls.Add(new System.Windows.Forms.Panel { Dock = System.Windows.Forms.DockStyle.Top, Height = 8, BackColor = Theme.Accent });
         Controls.Add(Theme.LogoBox(44, 48, 82));
         Controls.Add(Theme.Label("Uninstall Calleto Browser?", 148, 49, 450, 42, 22f, System.Drawing.FontStyle.Bold, Theme.Ink));
